@@ -32,7 +32,7 @@ public class Player
     {
         this.output = output;
         scene = Scene.Load(stageNumber);
-        endLabels = scene.app.transform.parent.GetComponentsInChildren<Text>(true)
+        endLabels = scene.root.GetComponentsInChildren<Text>(true)
             .Where(text => string.Equals(text.name, "EndLabel", StringComparison.OrdinalIgnoreCase)).ToArray();
     }
 
@@ -132,7 +132,7 @@ public class Player
         var k = 1;
         if (parts.Length > 2 || parts.Length == 2 && (!int.TryParse(parts[1], out k) || k < 1)) return null;
         var stage = scene.stages[scene.stageScreenMgr.stageNumber - 1].transform;
-        foreach (var top in new[] { stage, scene.app.transform.parent })
+        foreach (var top in new[] { stage, scene.root.transform })
         {
             var matches = top.GetComponentsInChildren<Transform>(true)
                 .Select(t => t.gameObject).Where(g => g.name == parts[0] && accept(g)).ToArray();

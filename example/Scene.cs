@@ -12,8 +12,9 @@ using UnityEngine.UI;
 public class Scene
 {
     static readonly string[] Effects = { "Slash", "Heal", "Flash" };
-    static GameObject root;
+    static Scene loaded;
 
+    public GameObject root;
     public App app;
     public NewNovelScreenMgr novel;
     public StageScreenMgr stageScreenMgr;
@@ -24,12 +25,11 @@ public class Scene
     /// </summary>
     public static Scene Load(int stageNumber)
     {
-        if (root != null) UnityEngine.Object.Destroy(root);
-        root = new GameObject("Scene");
-        var scene = new Scene();
-        scene.app = Add<App>("App");
-        scene.novel = Add<NewNovelScreenMgr>("NewNovelScreen");
-        scene.stageScreenMgr = Add<StageScreenMgr>("StageScreen");
+        if (loaded != null) UnityEngine.Object.Destroy(loaded.root);
+        var scene = loaded = new Scene { root = new GameObject("Scene") };
+        scene.app = scene.Add<App>("App");
+        scene.novel = scene.Add<NewNovelScreenMgr>("NewNovelScreen");
+        scene.stageScreenMgr = scene.Add<StageScreenMgr>("StageScreen");
         scene.stages = Enumerable.Range(1, 12).Select(number => scene.AddStage(number)).ToArray();
         scene.app.gameObject.SetActive(true);
         scene.novel.gameObject.SetActive(true);
@@ -41,7 +41,7 @@ public class Scene
     /// <summary>
     /// An inactive object holding T, its fields filled, so that it wakes only when activated.
     /// </summary>
-    static T Add<T>(string name) where T : Component, new()
+    T Add<T>(string name) where T : Component, new()
     {
         var gameObject = new GameObject(name);
         gameObject.SetActive(false);

@@ -522,11 +522,6 @@ namespace UnityEngine
         {
             return new Vector3(a.x * d, a.y * d, a.z * d);
         }
-
-        public override string ToString()
-        {
-            return $"({x}, {y}, {z})";
-        }
     }
 
     public struct Color
@@ -576,23 +571,19 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Keeps what it was told to play; no sound device here.</summary>
+    /// <summary>Takes what it is told to play; no sound device here, so nothing is heard.</summary>
     public class AudioSource : Component
     {
         public AudioClip clip;
         public bool loop;
         public float volume = 1;
 
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = clip != null;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public void PlayOneShot(AudioClip clip)

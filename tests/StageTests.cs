@@ -12,6 +12,9 @@ using Xunit;
 /// </summary>
 public class StageTests
 {
+    const string Swords = "drop LastKen#1 OnDropMaou;drop LastKen#2 OnDropMaou;drop LastKen#3 OnDropMaou;drop LastKen#4 OnDropMaou;drop LastKen#5 OnDropMaou;"
+        + "drop LastKen#6 OnDropMaou;drop LastKen#7 OnDropMaou;drop LastKen#8 OnDropMaou;drop LastKen#9 OnDropMaou;drop LastKen#10 OnDropMaou";
+
     public StageTests()
     {
         PlayerPrefs.DeleteAll();
@@ -51,8 +54,7 @@ public class StageTests
     [Fact]
     public void Stage12SwordsInOrderGiveTheNormalEnd()
     {
-        var swords = string.Join(";", Enumerable.Range(1, 10).Select(k => $"drop LastKen#{k} OnDropMaou"));
-        var lines = Play(12, swords + ";choose 0");
+        var lines = Play(12, Swords + ";choose 0");
         Assert.Contains("END NORMAL", lines);
         Assert.Equal("saved: cleared=12 ends=NORMAL", lines.Last());
     }
@@ -85,7 +87,7 @@ public class StageTests
     [InlineData(10, "click OnClickOnnaKishi;choose 1", "MONBAN_KEKKON")]
     [InlineData(11, "click OnClickMaken;choose 0", "WAIBAN")]
     [InlineData(11, "click OnClickMaken;choose 1;choose 0", "USO")]
-    [InlineData(12, "click OnClickShouryaku;choose 1", "HIKIKOMORI")]
+    [InlineData(12, Swords + ";choose 1", "HIKIKOMORI")]
     public void EndingIsShownAndSaved(int stageNumber, string actions, string end)
     {
         var lines = Play(stageNumber, actions);
@@ -137,7 +139,7 @@ public class StageTests
     [Fact]
     public void Stage12OffersTheTrueEndOnlyOnceEveryOtherEndIsReached()
     {
-        var lines = Play(12, "click OnClickShouryaku;choose 0", out var player);
+        var lines = Play(12, Swords + ";choose 0", out var player);
         Assert.Contains("? 0) 与公主决斗 | 1) 逃跑", lines);
         Assert.False(player.scene.stageScreenMgr.newOpPanelRoot.activeSelf);
 
@@ -145,11 +147,11 @@ public class StageTests
         {
             PlayerPrefs.SetInt("End_" + type, 1);
         }
-        Play(12, "click OnClickShouryaku;choose 0", out player);
+        Play(12, Swords + ";choose 0", out player);
         Assert.True(player.scene.stageScreenMgr.newOpPanelRoot.activeSelf);
         Assert.True(player.Play(new[] { "click OnClickNewOpPanel" }));
 
-        lines = Play(12, "click OnClickShouryaku;choose 2");
+        lines = Play(12, Swords + ";choose 2");
         Assert.Contains("? 0) 与公主决斗 | 1) 逃跑 | 2) 从了公主", lines);
         Assert.Equal("END TRUE", lines[^2]);
         Assert.EndsWith(",NORMAL,TRUE", lines.Last());
