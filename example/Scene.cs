@@ -109,8 +109,10 @@ public class Scene
     }
 
     /// <summary>
-    /// Gives each public field a new object named after it, of the field's type. Images made for a
-    /// stage get inactive Slash, Heal and Flash children, since the stages look those up.
+    /// Gives each public field a new object named after it, of the field's type. GameObjects,
+    /// RectTransforms, CanvasGroups and MaouOdori come with an Image, since the stages fade and
+    /// find them; Images made for a stage get inactive Slash, Heal and Flash children, since the
+    /// stages look those up.
     /// </summary>
     static void Fill(Component component, StageScreenMgr stageScreenMgr, bool effects)
     {

@@ -97,8 +97,10 @@ public class StageTests
     [Fact]
     public void DropsUseOnlyTheDraggedItemAndConsumeAsAsked()
     {
-        // Stage2: a drop on the girl with nothing dragged, or with the paint, leaves her poisoned.
-        var lines = Play(2, "click OnClickGirl;click OnDropAtGirl;drop paint OnDropAtGirl;click OnClickGirl");
+        // Stage2: a drop on the girl with nothing dragged, or with the paint, leaves her poisoned;
+        // the paint, not consumed, covers both slimes.
+        var lines = Play(2, "click OnClickGirl;click OnDropAtGirl;drop paint OnDropAtGirl;click OnClickGirl;"
+            + "drop paint OnDropPaintAtPoisonSlime PoisonSlime#1;drop paint OnDropPaintAtPoisonSlime PoisonSlime#2");
         Assert.Equal(2, lines.Count(line => line.EndsWith("没有想到我居然被毒史莱姆袭击了...虽然拼命的逃到这边来了")));
         Assert.DoesNotContain("- paint", lines);
 
