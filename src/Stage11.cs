@@ -60,7 +60,7 @@ public class Stage11 : Stage
 		// Index 0 means fighting, which always ends in the WAIBAN game over.
 		if (this.selectedOptionIndex == 0)
 		{
-			yield return base.Msg("虽然我不想对老人出手，但是这是为了正义！很抱歉我现在要战胜你了！", this.yuushaKao, NewNovelScreenMgr.FaceType.Right, true);
+			yield return base.Msg("虽然我不想对老人出手，但是这是为了正义！很抱歉我现在要战胜你了！", this.yuushaKao, NewNovelScreenMgr.FaceType.Left, true);
 			yield return base.BlackoutGameOver(this.stageScreenMgr, Ends.EndType.WAIBAN, this.GameOverWaibanMakeru());
 		}
 		else

@@ -76,7 +76,7 @@ public class Stage4 : Stage
         }
         else
         {
-            koyakku.GetComponent<RectTransform>().localScale = new Vector2(originalKoyakkuScale.Value, originalKoyakkuScale.Value);
+            koyakku.GetComponent<RectTransform>().localScale = new Vector3(originalKoyakkuScale.Value, originalKoyakkuScale.Value, 1);
         }
         // The win path fades the boss to alpha 0, so it has to be made opaque again.
         koyakku.GetComponent<Image>().SetAlpha(1f);

@@ -65,7 +65,7 @@ public class Stage9 : Stage {
 		// scale 0.5.
 		sontyou.sprite = sontyouSprite;
 		sontyou.SetNativeSize ();
-		sontyou.transform.localScale = new Vector3 (0.5f, 0.5f);
+		sontyou.transform.localScale = new Vector3 (0.5f, 0.5f, 1);
 	}
 
 	public Sprite sontyouKao;

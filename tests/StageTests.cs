@@ -118,6 +118,12 @@ public class StageTests
         var retry = Array.IndexOf(lines, "END SLIME_TUYOI");
         Assert.Equal("Left yuushaKao: 唔...这里是哪里？", lines[retry + 1]);
         Assert.DoesNotContain(lines, line => line.Contains("这把剑是你的了"));
+
+        // The chief and the boss get their scale back with its depth, which raycasts need.
+        Play(9, "click OnClickNondakure;drop sinjitsunoKagami OnDropSontyou;click OnClickRetry", out var player);
+        Assert.Equal(1, ((Stage9)player.scene.stages[8]).sontyou.transform.localScale.z);
+        Play(4, "click OnClickHelm;choose 0;click OnClickRetry", out player);
+        Assert.Equal(1, ((Stage4)player.scene.stages[3]).koyakku.transform.localScale.z);
     }
 
     [Fact]
