@@ -17,7 +17,7 @@ public class Stage1 : Stage
 		// already enlarged.
 		if (this.originalMaouSlimeScale == null)
 		{
-			this.originalMaouSlimeScale = new Vector3?(this.maouSlime.localScale);
+			this.originalMaouSlimeScale = this.maouSlime.localScale;
 		}
 		else
 		{
@@ -25,22 +25,22 @@ public class Stage1 : Stage
 		}
 		// Restores every element under the first child, since ClickSlime and ClickCoin deactivate
 		// objects and fade them to zero alpha.
-		Transform child = base.transform.GetChild(0);
-		for (int i = 0; i < child.childCount; i++)
+		Transform root = base.transform.GetChild(0);
+		for (int i = 0; i < root.childCount; i++)
 		{
-			Transform child2 = child.GetChild(i);
-			child2.gameObject.SetActive(true);
-			Image component = child2.GetComponent<Image>();
+			Transform element = root.GetChild(i);
+			element.gameObject.SetActive(true);
+			Image image = element.GetComponent<Image>();
 			// TapArea images are skipped so their authored alpha is kept rather than forced to 1.
-			if (component != null && component.name != "TapArea")
+			if (image != null && image.name != "TapArea")
 			{
-				Globals.SetAlpha(component, 1f);
+				Globals.SetAlpha(image, 1f);
 			}
 			// Children named "Slime" must have an Image and a "Slash" child, or this throws.
-			if (child2.name == "Slime")
+			if (element.name == "Slime")
 			{
-				child2.GetComponent<Image>().sprite = this.normalSlimeSprite;
-				child2.transform.Find("Slash").gameObject.SetActive(false);
+				element.GetComponent<Image>().sprite = this.normalSlimeSprite;
+				element.transform.Find("Slash").gameObject.SetActive(false);
 			}
 		}
 		this.dragSetumei = false;
