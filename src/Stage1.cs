@@ -121,7 +121,7 @@ public class Stage1 : Stage
 		// ending.
 		yield return base.Seq(DOTween.Sequence().Append(this.maouSlime.DOScale(Vector3.one, 0.5f)));
 		App.instance.PlaySE(App.instance.naguruSE);
-		this.GetComponent<RectTransform>().DOShakePosition(1f, 30f, 10, 90f, false, true).Play<Tweener>();
+		this.GetComponent<RectTransform>().DOShakePosition(1f, 30f, 10, 90f, false, true).Play();
 		yield return base.Msg("白痴！本大爷的真实等级可是超越了魔王的！", this.slime2Kao, NewNovelScreenMgr.FaceType.Right, true);
 		yield return this.stageScreenMgr.GoToEnd(Ends.EndType.SLIME_TUYOI, true);
 		yield break;

@@ -86,8 +86,8 @@ public class Stage10 : Stage
 					yield return new WaitForSeconds(0.4f);
 					// Two shakes back to back: 1.5 s then 0.5 s, 2 s in total.
 					Sequence seq = DOTween.Sequence();
-					seq.Append(this.monban.DOShakePosition(1.5f, 50f, 10, 90f, false, false)).Play<Sequence>();
-					seq.Append(this.monban.DOShakePosition(0.5f, 50f, 10, 90f, false, true)).Play<Sequence>();
+					seq.Append(this.monban.DOShakePosition(1.5f, 50f, 10, 90f, false, false)).Play();
+					seq.Append(this.monban.DOShakePosition(0.5f, 50f, 10, 90f, false, true)).Play();
 					// Four sweeps across slashRoot's children, forward, back, forward, back,
 					// starting one slash every 0.04 s without waiting for any to finish; with 5
 					// children that is 20 slashes over 0.8 s.

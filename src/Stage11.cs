@@ -80,7 +80,7 @@ public class Stage11 : Stage
 			if (this.selectedOptionIndex == 0)
 			{
 				// The shake runs alongside the next message instead of being awaited.
-				DOTween.Sequence().Append(this.GetComponent<RectTransform>().DOShakePosition(1f, 30f, 10, 90f, false, true)).Play<Sequence>();
+				DOTween.Sequence().Append(this.GetComponent<RectTransform>().DOShakePosition(1f, 30f, 10, 90f, false, true)).Play();
 				yield return base.Msg("雕虫小技也想骗过老朽？！", this.waibanKao, NewNovelScreenMgr.FaceType.Right, true);
 				yield return base.Msg("哈德勒其实是老朽那最没用且一直打败仗的部下的名字！！！", this.waibanKao, NewNovelScreenMgr.FaceType.Right, true);
 				yield return this.stageScreenMgr.GoToEnd(Ends.EndType.USO, true);
