@@ -63,7 +63,6 @@ public class Stage1 : Stage
 		yield return base.Msg("完美找出所有圣剑的时候，你就能从这个世界脱出，与我再次决战。", this.maouKao, NewNovelScreenMgr.FaceType.Right, true);
 		yield return base.Msg("真的吗...感谢你如此体贴的说明！", this.yuushaKao, NewNovelScreenMgr.FaceType.Left, true);
 		yield return base.Msg("不用客气...", this.maouKao, NewNovelScreenMgr.FaceType.Right, true);
-		yield break;
 	}
 
 	/// <summary>
@@ -85,7 +84,6 @@ public class Stage1 : Stage
 		seq.Append(image.DOFade(0f, 0.5f));
 		yield return base.Seq(seq);
 		slime.SetActive(false);
-		yield break;
 	}
 
 	public void OnClickSlime(GameObject slime)
@@ -105,7 +103,6 @@ public class Stage1 : Stage
 			yield return base.Msg("物品可以通过点击和拖动来进行使用哦。", this.maouKao, NewNovelScreenMgr.FaceType.Right, true);
 			this.dragSetumei = true;
 		}
-		yield break;
 	}
 
 	public void OnClickCoin(GameObject coin)
@@ -124,7 +121,6 @@ public class Stage1 : Stage
 		this.GetComponent<RectTransform>().DOShakePosition(1f, 30f, 10, 90f, false, true).Play();
 		yield return base.Msg("白痴！本大爷的真实等级可是超越了魔王的！", this.slime2Kao, NewNovelScreenMgr.FaceType.Right, true);
 		yield return this.stageScreenMgr.GoToEnd(Ends.EndType.SLIME_TUYOI, true);
-		yield break;
 	}
 
 	public void OnClickMaouSlime()
@@ -141,7 +137,6 @@ public class Stage1 : Stage
 			yield return base.Msg("啥？身为勇者的你必须靠这个来打倒魔王？", this.bukiyaKao, NewNovelScreenMgr.FaceType.Right, true);
 			yield return base.Msg("谁管你啦！拿钱来买啊！拿钱来！", this.bukiyaKao, NewNovelScreenMgr.FaceType.Right, true);
 		}
-		yield break;
 	}
 
 	public void OnClickMarchant()
@@ -186,7 +181,6 @@ public class Stage1 : Stage
 				yield return base.Seq(seq);
 			}
 		}
-		yield break;
 	}
 
 	public void OnDropAtMarchant()

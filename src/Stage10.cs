@@ -29,7 +29,6 @@ public class Stage10 : Stage
 	private IEnumerator ClickMonban()
 	{
 		yield return base.Msg("不会让你们过去的哦...？", this.monbanKao, NewNovelScreenMgr.FaceType.Right, true);
-		yield break;
 	}
 
 	public void OnDropMonban()
@@ -141,7 +140,6 @@ public class Stage10 : Stage
 				}
 			}
 		}
-		yield break;
 	}
 
 	private IEnumerator Slash(Image slash)
@@ -150,7 +148,6 @@ public class Stage10 : Stage
 		App.instance.PlaySE(App.instance.kendeKiruSE);
 		yield return base.Anim(slash, this.slashSprites, 0.02f);
 		slash.gameObject.SetActive(false);
-		yield break;
 	}
 
 	public void OnClickOnnaKishi()
@@ -182,13 +179,11 @@ public class Stage10 : Stage
 			this.onnnaKishi.SetActive(false);
 			yield return base.GetItem(this.onnnaKishidef);
 		}
-		yield break;
 	}
 
 	private IEnumerator GameOverKekkon()
 	{
 		yield return base.Msg("勇者与女骑士结婚过上了幸福的生活。", null, NewNovelScreenMgr.FaceType.None, true);
-		yield break;
 	}
 
 	/// <summary>

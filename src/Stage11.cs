@@ -26,7 +26,6 @@ public class Stage11 : Stage
 	{
 		yield return base.Msg("这里是藏宝库？", this.yuushaKao, NewNovelScreenMgr.FaceType.Left, true);
 		yield return base.Msg("把这么重要的宝库放在入口附近...魔王什么的其实就是个笨蛋吧？", this.girlKao, NewNovelScreenMgr.FaceType.Left, true);
-		yield break;
 	}
 
 	public void OnClickWaiban()
@@ -38,7 +37,6 @@ public class Stage11 : Stage
 	{
 		yield return base.Msg("这里是藏宝库...如果你只是个财迷勇者的话现在可以离开这了。", this.waibanKao, NewNovelScreenMgr.FaceType.Right, true);
 		yield return base.Msg("毕竟就算你全部拿走了，也没有商人会收这些从魔王城来的有问题的财宝。", this.waibanKao, NewNovelScreenMgr.FaceType.Right, true);
-		yield break;
 	}
 
 	public void OnClickMaken()
@@ -108,14 +106,12 @@ public class Stage11 : Stage
 				this.stageScreenMgr.StageClear();
 			}
 		}
-		yield break;
 	}
 
 	private IEnumerator GameOverWaibanMakeru()
 	{
 		yield return base.Msg("虽然勇者与瓦伊凡勇敢的战斗了，但是瓦伊凡的精湛剑术完虐了勇者。", null, NewNovelScreenMgr.FaceType.None, true);
 		yield return base.Msg("瓦伊凡他，就好像能猜透勇者的全部行动一般，让勇者毫无还手之力。", null, NewNovelScreenMgr.FaceType.None, true);
-		yield break;
 	}
 
 	public GameObject maken;
